@@ -12,6 +12,8 @@ namespace IXLANO.GALTAZO.Scanner
 			// Pages absent from the Shell XAML need registered routes for navigation.
 			Routing.RegisterRoute("commitpage", typeof(CommitBarcodeBufferPage));
             Routing.RegisterRoute("configureconnectionpage", typeof(ConfigureConnectionPage));
+            Routing.RegisterRoute("scannerpage", typeof(ScannerPage));
+            Routing.RegisterRoute("mainmenupage", typeof(MainMenuPage));
 
         }
 	}

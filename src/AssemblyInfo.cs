@@ -1,0 +1,3 @@
+using Xamarin.Forms;
+
+[assembly: ExportFont("fa-solid-900.ttf", Alias = "FA-S")]
