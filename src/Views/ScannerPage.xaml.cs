@@ -24,8 +24,6 @@ namespace IXLANO.GALTAZO.Scanner.Views
 
             m_ViewModel = new ScannerViewModel(this);
             this.BindingContext = m_ViewModel;
-
-            ((App)App.Current).ScannerPage = this;
         }
 
         protected override void OnAppearing()
@@ -40,6 +38,9 @@ namespace IXLANO.GALTAZO.Scanner.Views
             m_ViewModel.UpdateBufferInfo();
 
             App.GlobalState.IsScannerPageActive = true;
+            // The scan tab and a page pushed from the main menu are separate instances; scans go
+            // to the one shown.
+            ((App)App.Current).ScannerPage = this;
         }
 
         protected override void OnDisappearing()
