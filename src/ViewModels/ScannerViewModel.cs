@@ -80,7 +80,6 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
         public ScannerViewModel(ScannerPage page)
         {
             m_Page = page;
-            Title = "Scan Barcode";
 
             AddBarcodeToBufferCommand = new Command(ExecuteAddBarcodeToBufferCommand);
             ClearBarcodeBufferCommand = new Command(() => ChangeBuffer(DataStore.ClearBarcodeBuffer));

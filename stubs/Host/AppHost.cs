@@ -164,7 +164,7 @@ public class AppHost
         }
     }
 
-    T Find<T>(Func<T, bool> match) => Visible(shown).OfType<T>().FirstOrDefault(match) ?? throw new InvalidOperationException("[host] not on the screen");
+    T Find<T>(Func<T, bool> match) => Visible(shown).OfType<T>().FirstOrDefault(match) ?? throw new InvalidOperationException("nothing on the screen fits the command");
 
     static void Tap(object control)
     {

@@ -29,7 +29,7 @@ public class MainThread : SynchronizationContext
             }
             catch (Exception ex)
             {
-                Console.WriteLine("[error] " + ex);
+                Console.WriteLine("[error] " + ex.Message);
             }
             Interlocked.Decrement(ref pending);
         }
