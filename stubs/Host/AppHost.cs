@@ -113,7 +113,11 @@ public class AppHost
                 App.HandleScannedBarcode(argument);
                 break;
             case "camera":
-                Find<ZXingScannerView>(_ => true).ScanText(argument);
+                // Several barcodes are decoded in quick succession, before the app's queued work runs.
+                foreach (var barcode in argument.Split(' '))
+                {
+                    Find<ZXingScannerView>(_ => true).ScanText(barcode);
+                }
                 break;
             case "open":
                 GoTo(argument);
