@@ -131,10 +131,6 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             }
         }
 
-        /// <summary>
-        /// Unlike check-out, this path does not check for a null request, so a missing terminal
-        /// reaches CreateTrackLogAsync as null.
-        /// </summary>
         async Task ExecuteCheckInCommanddAsync()
         {
             if (IsBusy)
@@ -147,6 +143,11 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             try
             {
                 var trackLogCreateRequest = GetTrackLogCreateRequest(TrackLogCreateRequestAction.Progress);
+                if (trackLogCreateRequest == null)
+                {
+                    ModeInfo = "Failed to Form Track Log Creation Request";
+                    return;
+                }
                 var trackLogCreateResult = await DataStore.CreateTrackLogAsync(trackLogCreateRequest);
 
                 // An entry ID above zero is taken as success, and only then are history written,

@@ -64,7 +64,7 @@ public class BackendJobTests : HostTests
 
         Environment.SetEnvironmentVariable("STANDIN_GPS", "48.1300,11.6500");
         Assert.Contains("label Failed to Locate Terminal by Coordinates", Run("scan 333", "tap Next"));
-        Assert.Contains("label Missing track log", Run("tap CHECK IN"));
+        Assert.Contains("label Failed to Form Track Log Creation Request", Run("tap CHECK IN"));
 
         App.GlobalState.CurrentTerminalID = 21;
         Assert.Contains("label Failed to Locate Terminal by ID", Run("back", "open //settings", "tap Terminal", "open //scan", "tap Next"));
