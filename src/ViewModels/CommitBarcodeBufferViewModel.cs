@@ -113,21 +113,25 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             {
                 // Handle not supported on device exception
                 Console.WriteLine("Exception: " + fnsEx.Message);
+                ModeInfo = "Failed to Determine Location";
             }
             catch (FeatureNotEnabledException fneEx)
             {
                 // Handle not enabled on device exception
                 Console.WriteLine("Exception: " + fneEx.Message);
+                ModeInfo = "Failed to Determine Location";
             }
             catch (PermissionException pEx)
             {
                 // Handle permission exception
                 Console.WriteLine("Exception: " + pEx.Message);
+                ModeInfo = "Failed to Determine Location";
             }
             catch (Exception ex)
             {
                 // Unable to get location
                 Console.WriteLine("Exception: " + ex.Message);
+                ModeInfo = "Failed to Determine Location";
             }
         }
 
