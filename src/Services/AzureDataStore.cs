@@ -43,12 +43,20 @@ namespace IXLANO.GALTAZO.Scanner.Services
         }
 
         /// <summary>
-        /// The answer's body on success, otherwise the type's default.
+        /// The answer's body on success, otherwise (also when the server can't be reached) the
+        /// type's default, which the callers take as "not found".
         /// </summary>
         async Task<T> GetAsync<T>(string path)
         {
-            var response = await SendAsync(HttpMethod.Get, path);
-            return response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync()) : default;
+            try
+            {
+                var response = await SendAsync(HttpMethod.Get, path);
+                return response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync()) : default;
+            }
+            catch (HttpRequestException)
+            {
+                return default;
+            }
         }
 
         public async Task<DateTime> GetServerTimeAsync()

@@ -49,7 +49,7 @@ public class BackendJobTests : HostTests
     }
 
     [Fact]
-    public void Commit_finds_the_terminal_by_ID_or_GPS_and_sends_the_buffer()
+    public async Task Commit_finds_the_terminal_by_ID_or_GPS_and_sends_the_buffer()
     {
         LogIn("anna", "anna-pass");
         var screen = Run("open //settings", "pick Select Terminal: Hamburg Billbrook", "open //scan", "scan 111", "tap Next");
@@ -68,5 +68,9 @@ public class BackendJobTests : HostTests
 
         App.GlobalState.CurrentTerminalID = 21;
         Assert.Contains("label Failed to Locate Terminal by ID", Run("back", "open //settings", "tap Terminal", "open //scan", "tap Next"));
+
+        await Server.StopAsync();
+        App.GlobalState.CurrentTerminalID = 12;
+        Assert.Contains("label Failed to Locate Terminal by ID", Run("back", "tap Next"));
     }
 }
