@@ -61,20 +61,19 @@ namespace IXLANO.GALTAZO.Scanner.Views
         }
 
         /// <summary>
-        /// The camera decodes off the UI thread; the command is marshalled to the main thread
-        /// because it changes bound, UI-visible state. Barcode is set before the hop, so a quick
-        /// second scan can overwrite it before the first command runs.
+        /// The camera decodes off the UI thread; Barcode is set and the command run on the main
+        /// thread because they change bound, UI-visible state, and so a quick second scan cannot
+        /// overwrite Barcode before the first command runs.
         /// </summary>
         private async void Handle_OnScanResult(Result result)
         {
             if (result != null)
             {
-                m_ViewModel.Barcode = result.Text;
-
                 await Task.Run(() =>
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
+                        m_ViewModel.Barcode = result.Text;
                         m_ViewModel.AddBarcodeToBufferCommand.Execute(null);
                     });
                 });

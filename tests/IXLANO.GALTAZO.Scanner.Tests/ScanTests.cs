@@ -36,7 +36,7 @@ public class ScanTests : HostTests
         var screen = Run("open //settings", "tap Camera", "open //scan");
         Assert.Contains("camera (scanning)", screen);
         Assert.DoesNotContain("entry Enter Barcode Here", screen);
-        Assert.Contains("row 555", Run("camera 555"));
+        Assert.Matches(@"row 556 \|.*\nrow 555 \|", Run("camera 555 556"));
 
         Run("open //history");
         Assert.Contains("[vibrate]", Run("scan 666"));
