@@ -53,9 +53,9 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             {
                 IsBusy = true;
 
+                var oldEndppoint = App.ApiEndpoint;
                 try
                 {
-                    var oldEndppoint = App.ApiEndpoint;
                     // The new endpoint is applied and a client built before the test, because
                     // GetServerTimeAsync goes through that client.
                     App.ApiEndpoint = m_APIEndpoint;
@@ -80,8 +80,8 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
                     }
                     else
                     {
-                        // On failure the previous endpoint and client are restored. An exception
-                        // goes straight to the catch block and skips this restore.
+                        // On failure the previous endpoint and client are restored, as they are
+                        // after an exception.
                         App.ApiEndpoint = oldEndppoint;
                         DataStore.BuildApiClient();
 
@@ -90,6 +90,9 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
                 }
                 catch (Exception ex)
                 {
+                    App.ApiEndpoint = oldEndppoint;
+                    DataStore.BuildApiClient();
+
                     ErrorMessage = ex.Message;
                 }
                 finally
