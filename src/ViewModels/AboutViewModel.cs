@@ -231,6 +231,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             }
             catch (Exception)
             {
+                await Application.Current.MainPage.DisplayAlert("ERROR", "Failed to Load Terminals!", "OK");
             }
         }
     }
