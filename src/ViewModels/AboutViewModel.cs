@@ -29,13 +29,13 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
         /// Only this property is raised when the mode changes, so IsTerminalMode bindings are not
         /// notified by this setter.
         /// </summary>
-        public bool IsDriverlMode
+        public bool IsDriverMode
         {
             get => App.GlobalState.ScannerApplicationMode == ScannerApplicationMode.DriverMode;
             set
             {
                 App.GlobalState.ScannerApplicationMode = value == true ? ScannerApplicationMode.DriverMode : ScannerApplicationMode.TerminalMode;
-                OnPropertyChanged(nameof(IsDriverlMode));
+                OnPropertyChanged(nameof(IsDriverMode));
             }
         }
         public bool IsCameraScanner
@@ -145,7 +145,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             LoadTerminalsCommand = new MvvmHelpers.Commands.AsyncCommand(ExecuteLoadTerminalsCommandAsync);
         }
 
-        public void UpdateApiEndpiontControls()
+        public void UpdateApiEndpointControls()
         {
             OnPropertyChanged(nameof(ApiEndpoint));
         }

@@ -47,8 +47,8 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
 
         public CommitBarcodeBufferViewModel()
         {
-            CheckInCommand = new MvvmHelpers.Commands.AsyncCommand(ExecuteCheckInCommanddAsync);
-            CheckOutCommand = new MvvmHelpers.Commands.AsyncCommand(ExecuteCheckOutCommanddAsync);
+            CheckInCommand = new MvvmHelpers.Commands.AsyncCommand(ExecuteCheckInCommandAsync);
+            CheckOutCommand = new MvvmHelpers.Commands.AsyncCommand(ExecuteCheckOutCommandAsync);
 
             // Both labels are filled during construction, so the view shows the terminal name and
             // the barcode count before any location lookup finishes.
@@ -68,7 +68,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             // stored terminal ID.
             if (App.GlobalState.ScannerApplicationMode == ScannerApplicationMode.DriverMode)
             {
-                await DetermineLocationByGPSPositon();
+                await DetermineLocationByGPSPosition();
             }
             else
             {
@@ -77,7 +77,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             }
         }
 
-        public async Task DetermineLocationByGPSPositon()
+        public async Task DetermineLocationByGPSPosition()
         {
             try
             {
@@ -135,7 +135,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             }
         }
 
-        async Task ExecuteCheckInCommanddAsync()
+        async Task ExecuteCheckInCommandAsync()
         {
             if (IsBusy)
             {
@@ -189,7 +189,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             await DataStore.AddHistoryItemAsync(newHistoryItem);
         }
 
-        async Task ExecuteCheckOutCommanddAsync()
+        async Task ExecuteCheckOutCommandAsync()
         {
             if (IsBusy)
             {

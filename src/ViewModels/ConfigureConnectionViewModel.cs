@@ -53,7 +53,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             {
                 IsBusy = true;
 
-                var oldEndppoint = App.ApiEndpoint;
+                var oldEndpoint = App.ApiEndpoint;
                 try
                 {
                     // The new endpoint is applied and a client built before the test, because
@@ -82,7 +82,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
                     {
                         // On failure the previous endpoint and client are restored, as they are
                         // after an exception.
-                        App.ApiEndpoint = oldEndppoint;
+                        App.ApiEndpoint = oldEndpoint;
                         DataStore.BuildApiClient();
 
                         ErrorMessage = "Connection Failed!";
@@ -90,7 +90,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    App.ApiEndpoint = oldEndppoint;
+                    App.ApiEndpoint = oldEndpoint;
                     DataStore.BuildApiClient();
 
                     ErrorMessage = ex.Message;

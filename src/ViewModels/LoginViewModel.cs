@@ -91,7 +91,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             });
         }
 
-        public void UpdateApiEndpiontControls()
+        public void UpdateApiEndpointControls()
         {
             OnPropertyChanged(nameof(ApiEndpoint));
         }
@@ -185,7 +185,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
         {
             if (App.IsConnectedToInternet())
             {
-                if (IsRelogonSuccessful())
+                if (IsReLoginSuccessful())
                 {
                     return true;
                 }
@@ -199,7 +199,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             return false;
         }
 
-        public bool IsRelogonSuccessful()
+        public bool IsReLoginSuccessful()
         {
             string username = App.GlobalState.APIUserName;
             if (!string.IsNullOrWhiteSpace(username) && !string.IsNullOrWhiteSpace(ApiEndpoint))

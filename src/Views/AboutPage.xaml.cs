@@ -30,7 +30,7 @@ namespace IXLANO.GALTAZO.Scanner.Views
         {
             base.OnAppearing();
 
-            m_ViewModel.UpdateApiEndpiontControls();
+            m_ViewModel.UpdateApiEndpointControls();
             m_ViewModel.UpdateCurrentUserControls();
 
             // Null is passed because the command takes no parameter.

@@ -43,7 +43,7 @@ namespace IXLANO.GALTAZO.Scanner.Views
             // this page was hidden.
             viewModel.ApiEndpoint = App.ApiEndpoint;
             viewModel.ClearErrorMessage();
-            viewModel.UpdateApiEndpiontControls();
+            viewModel.UpdateApiEndpointControls();
 
             // A null, empty or whitespace endpoint counts as unconfigured.
             if (string.IsNullOrWhiteSpace(viewModel.ApiEndpoint))
