@@ -17,19 +17,15 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
     {
         const string EmptyErrorMessage = " ";
 
-        bool m_AreCredentialsInvalid;
-        /// <summary>
-        /// The backing field name says the opposite, but the value holds true when credentials are
-        /// valid.
-        /// </summary>
+        bool m_AreCredentialsValid;
         public bool AreCredentialsValid
         {
-            get => m_AreCredentialsInvalid;
+            get => m_AreCredentialsValid;
             set
             {
                 // Any change to the credentials also clears the error shown for the last attempt.
                 ErrorMessage = EmptyErrorMessage;
-                SetProperty(ref m_AreCredentialsInvalid, value);
+                SetProperty(ref m_AreCredentialsValid, value);
             }
         }
 

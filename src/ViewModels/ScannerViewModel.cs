@@ -109,7 +109,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
             }
         }
 
-        public void UpdateTicketValidatorBarcodeScanner()
+        public void UpdateBarcodeScanner()
         {
             IsManualEntry = App.GlobalState.ScannerMode != ScannerMode.CameraScanner;
             if (IsManualEntry)

@@ -33,7 +33,7 @@ namespace IXLANO.GALTAZO.Scanner.Views
             // The mode comes from the "mode" query, so mode info is refreshed on every appearance
             // before the buffer is loaded.
             m_ViewModel.UpdateModeInfo();
-            m_ViewModel.UpdateTicketValidatorBarcodeScanner();
+            m_ViewModel.UpdateBarcodeScanner();
             m_ViewModel.LoadBarcodeBuffer();
             m_ViewModel.UpdateBufferInfo();
 
