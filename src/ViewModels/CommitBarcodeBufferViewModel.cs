@@ -281,8 +281,7 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
         {
             int barcodes = DataStore.GetBarcodesCount();
 
-            var info = $"{barcodes} barcodes";
-            BufferInfo = info;
+            BufferInfo = $"{barcodes} barcodes";
             
             // The check-in and check-out buttons stay off while the buffer holds zero barcodes.
             BufferCommandsEnabled = barcodes > 0;

@@ -61,12 +61,10 @@ namespace IXLANO.GALTAZO.Scanner.ViewModels
                     App.ApiEndpoint = m_APIEndpoint;
                     DataStore.BuildApiClient();
 
-                    var unknown = DateTime.MinValue;
-
                     var serverTime = await DataStore.GetServerTimeAsync();
                     // MinValue means no time came back, so any real server time counts as a
                     // working connection.
-                    if(serverTime > unknown)
+                    if(serverTime > DateTime.MinValue)
                     {
                         // The endpoint is saved to global state only after the test passes.
                         App.GlobalState.APIEndpoint = m_APIEndpoint;

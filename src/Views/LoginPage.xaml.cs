@@ -50,7 +50,7 @@ namespace IXLANO.GALTAZO.Scanner.Views
             {
                 if (isConfigurationPageVisited)
                 {
-                    viewModel.ErrorMessage = $"Missing Configuration! Tap on the Configure Connection link.";
+                    viewModel.ErrorMessage = "Missing Configuration! Tap on the Configure Connection link.";
                 }
                 else
                 {
