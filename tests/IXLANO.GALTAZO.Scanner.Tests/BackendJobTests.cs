@@ -3,7 +3,7 @@ using Xunit;
 namespace IXLANO.GALTAZO.Scanner.Tests;
 
 /// <summary>
-/// Jobs 1, 2, 3 and 5 against the backend stand-in.
+/// Connection, log in, silent log in and commit against the backend stand-in.
 /// </summary>
 public class BackendJobTests : HostTests
 {

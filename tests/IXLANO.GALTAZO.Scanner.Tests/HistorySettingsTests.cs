@@ -4,7 +4,7 @@ using Xunit;
 namespace IXLANO.GALTAZO.Scanner.Tests;
 
 /// <summary>
-/// Jobs 6 and 7 against the backend stand-in.
+/// History and Settings against the backend stand-in.
 /// </summary>
 public class HistorySettingsTests : HostTests
 {

@@ -4,7 +4,7 @@ using Xunit;
 namespace IXLANO.GALTAZO.Scanner.Tests;
 
 /// <summary>
-/// Jobs 4, 8, 9 and 10 on the mock store.
+/// Scanning, the main menu, committing and CipherLab detection on the mock store.
 /// </summary>
 public class ScanTests : HostTests
 {
